@@ -1,0 +1,10 @@
+namespace SoldeTra
+{
+    public enum CryptoStatus
+    {
+        NoError,
+        ValidationFailed,
+        ValidationSuccess,
+        VerificationFailed
+    }
+}

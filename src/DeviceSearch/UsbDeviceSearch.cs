@@ -1,0 +1,162 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.IO.Ports;
+using System.Net;
+using System.Net.Security;
+using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
+using Com.HP.App.Device;
+using Com.HP.App.Device.Communication;
+using Com.HP.App.Device.DeviceSearch;
+using Com.HP.App.Device.HPHTTPProxy;
+using Com.HP.App.Device.HPHTTPProxy.HPStreams;
+using Com.HP.App.HPTools.LogTools;
+using System.Xml.Serialization;
+
+namespace SoldeTra.DeviceSearch
+{
+    public class UsbDeviceSearch
+    {
+        private readonly ILogger m_logger;
+        private readonly IDeviceList m_deviceList;
+        public UsbDeviceSearch(ILogger logger, IDeviceList deviceList)
+        {
+            m_logger = logger;
+            m_deviceList = deviceList;
+            ServicePointManager.ServerCertificateValidationCallback += AcceptAllCertificatePolicy;
+        }
+
+        public IHpCommunicationDevice GetCDMDeviceByProductId(string productId)
+        {
+            CompositeStream _compositeStream = null;
+            try
+            {
+                SupportedDeviceList supportedDeviceList = RetrieveDeviceListResource;
+
+                DeviceObject deviceObjLEDM = null;
+                DeviceObject deviceObjPlsXML = null;
+                DeviceObject deviceObjWsTrust = null;
+                DeviceObject deviceObjCDM = null;
+
+                foreach (DeviceGroup deviceGroup in supportedDeviceList.DeviceGroup)
+                {
+                    if (deviceGroup.type == DeviceType.LEDM)
+                    {
+                        deviceObjLEDM = deviceGroup.DeviceObject;
+                        m_logger.LogInfo(String.Format(CultureInfo.InvariantCulture, "LEDM Device class name: {0}", deviceObjLEDM.@class));
+                    }
+
+                    if (deviceGroup.type == DeviceType.CUSTOMXML)
+                    {
+                        deviceObjPlsXML = deviceGroup.DeviceObject;
+                        m_logger.LogInfo(String.Format(CultureInfo.InvariantCulture, "PLS-XML Device class name: {0}", deviceObjPlsXML.@class));
+                    }
+                    if (deviceGroup.type == DeviceType.WSTRUST)
+                    {
+                        deviceObjWsTrust = deviceGroup.DeviceObject;
+                        m_logger.LogInfo(String.Format(CultureInfo.InvariantCulture, "WS* Device class name: {0}", deviceObjWsTrust.@class));
+                    }
+                    if (deviceGroup.type == DeviceType.CDM)
+                    {
+                        deviceObjCDM = deviceGroup.DeviceObject;
+                        m_logger.LogInfo(String.Format(CultureInfo.InvariantCulture, "CDM Device class name: {0}", deviceObjCDM.@class));
+                    }
+                }
+                IHpCommunicationDevice device = null;
+
+                HttpProxy _httpProxy = new HttpProxy(m_logger);
+                ICompStreamsInterface _compStreamsInterface = GetCompStreamsInterface();
+                _compositeStream = new CompositeStream(m_logger, _compStreamsInterface);
+
+                IHttpCommunication communication = new HttpCompUSBCommunication(m_logger, _compositeStream, (IHttpProxy)_httpProxy)
+                {
+                    ConnectionType = DeviceConnectionType.CDM,
+                    ProductId = productId
+                };
+
+                if (deviceObjCDM != null)
+                {
+                    m_logger.LogInfo("CydeNor object created.");
+                    device = new CydeNor(m_logger, null)
+                    {
+                        HttpCommunication = communication
+                    };
+                }
+
+                return device;
+
+            }
+            catch (Exception)
+            {
+                return null; //Has to return a value so that the same criteria is used to filter for proxy scenarios
+            }
+            finally
+            {
+                if (_compositeStream != null)
+                {
+                    _compositeStream.Dispose();
+                }
+            }
+        }
+
+        private ICompStreamsInterface GetCompStreamsInterface()
+        {
+            ICompStreamsInterface retObj = null;
+            if (UIOUSBCompStreamInterface.isPresent())
+            {
+                m_logger.LogInfo("CompositeStreams(): using UIO");
+                retObj = new UIOUSBCompStreamInterface(m_logger);
+            }
+            else
+            {
+                m_logger.LogInfo("CompositeStreams(): using Composite I/O");
+                retObj = new USBCompStreamsInterface(m_logger);
+            }
+            return retObj;
+        }
+
+        private static bool AcceptAllCertificatePolicy(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        {
+            return true;  // Allow untrusted SSL certificates.
+        }
+
+        private SupportedDeviceList RetrieveDeviceListResource
+        {
+            get
+            {
+                SupportedDeviceList retVal = new SupportedDeviceList();
+                Stream inputStream = null;
+                if (File.Exists("SupportedDeviceList.xml"))
+                {
+                    inputStream = File.OpenRead("SupportedDeviceList.xml");
+                }
+                else
+                {
+                    inputStream = Assembly.GetAssembly(typeof(SupportedDeviceList)).GetManifestResourceStream("HPDevice.DeviceSearch.SupportedDeviceList.xml");
+                }
+
+                
+
+                try
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(SupportedDeviceList));
+                    retVal = (SupportedDeviceList)serializer.Deserialize(inputStream);
+                }
+                catch (Exception ex)
+                {
+                    m_logger.LogError(string.Format("Deserialization of supported printer list failed: {0}", ex.Message));
+                    throw;
+                }
+                finally
+                {
+                    if (inputStream != null)
+                    {
+                        inputStream.Close();
+                    }
+                }
+                return retVal;
+            }
+        }
+    }
+}
