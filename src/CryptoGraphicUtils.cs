@@ -58,6 +58,76 @@ namespace SoldeTra
 
 
         /// <summary>
+        /// Returns the claim named claimName from the JWT's payload, or null on any failure, and
+        /// sets CryptoError. With validateCert, the first certificate of the header's x5c must
+        /// chain to a root of HpDeviceRootCertRegister (else ValidationFailed, and the JWT is
+        /// recorded there) and its key must verify the signature (else VerificationFailed). A
+        /// token that can't be read, or has no such claim, gives VerificationFailed.
+        /// </summary>
+        public string GetClaimFromJwt(string jwt, string claimName, bool validateCert, bool ignoreExpiry)
+        {
+            string claim;
+            X509Certificate2 cert = null;
+            try
+            {
+                string[] jwtParts = jwt.Split('.');
+                if (jwtParts.Length != 3)
+                {
+                    throw new FormatException("A JWT has three parts.");
+                }
+                JObject jwsHeader = JObject.Parse(Encoding.UTF8.GetString(Base64UrlDecode(jwtParts[0])));
+                JObject jwsPayload = JObject.Parse(Encoding.UTF8.GetString(Base64UrlDecode(jwtParts[1])));
+                claim = jwsPayload[claimName]?.ToString() ?? throw new FormatException($"The JWT has no claim {claimName}.");
+                var x5c = (jwsHeader["x5c"] as JArray)?.First?.ToString();
+                if (validateCert && x5c != null)
+                {
+                    cert = X509CertificateLoader.LoadCertificate(Convert.FromBase64String(x5c));
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError($"The JWT can't be read: {ex.Message}");
+                CryptoError = CryptoStatus.VerificationFailed;
+                return null;
+            }
+
+            string verifyKey = null;
+            if (validateCert)
+            {
+                using (cert)
+                {
+                    if (cert == null || !HpDeviceRootCertRegister.Singleton.GetCertificates().Any(root => ValidateCertificate(cert, root, ignoreExpiry)))
+                    {
+                        CryptoError = CryptoStatus.ValidationFailed;
+                        HpDeviceRootCertRegister.Singleton.AddFailedValidateJwt(jwt, cert == null ? "The JWT carries no certificate" : $"{cert.Subject} chains to no trusted root");
+                        return null;
+                    }
+                    using (var rsa = cert.GetRSAPublicKey())
+                    {
+                        verifyKey = Convert.ToBase64String(rsa.ExportRSAPublicKey());
+                    }
+                }
+            }
+
+            try
+            {
+                if (string.IsNullOrEmpty(VerifyJWS(jwt, verifyKey, validateCert)))
+                {
+                    CryptoError = CryptoStatus.VerificationFailed;
+                    return null;
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError($"The JWT can't be verified: {ex.Message}");
+                CryptoError = CryptoStatus.VerificationFailed;
+                return null;
+            }
+            CryptoError = validateCert ? CryptoStatus.ValidationSuccess : CryptoStatus.NoError;
+            return claim;
+        }
+
+        /// <summary>
         /// Checks certTarget against one root only. Revocation is not checked, and expiry is
         /// ignored only when ignoreExpiry is set.
         /// </summary>
