@@ -569,7 +569,7 @@ namespace SoldeTra
             }
             catch (ApplicationException)
             {
-                _logger.LogError("HttpPutRequest(), Device ReaderWriterLock timed out", LogMessageType.Error);
+                _logger.LogError("HttpPatchRequest(), Device ReaderWriterLock timed out", LogMessageType.Error);
 
                 return new HttpResponse("904");
             }
@@ -1370,7 +1370,7 @@ namespace SoldeTra
         /// <summary>
         /// This api will be used to enable push button flow on printer for remote authentication
         /// </summary>
-        /// <param name="pushbuttonTimeOut">Push button timeout value; the request always uses 30 seconds</param>
+        /// <param name="pushbuttonTimeOut">Push button timeout value in seconds</param>
         /// <param name="timeOut">http timeout</param>
         /// <returns>returns pushbutton object, else returns null</returns>
         public CDMRemoteAuthenticationPushButton SetCDMPushButton(int pushbuttonTimeOut, int timeOut)
@@ -1381,7 +1381,7 @@ namespace SoldeTra
                 var PushButton = new CDMRemoteAuthenticationPushButtonRequestByTimeOut
                 {
                     version = "1.0.0",
-                    pushbuttonTimeout = 30
+                    pushbuttonTimeout = pushbuttonTimeOut
                 };
                 var PushButtonJsonContent = JsonConvert.SerializeObject(PushButton,
                     new JsonSerializerSettings()
@@ -1568,7 +1568,7 @@ namespace SoldeTra
 
                     if (response.ResponseCode == "200")
                     {
-                        _logger.LogInfo("CDM RemoteAuth SetCDMToken API call is sucess and responsecode is 201 Created.");
+                        _logger.LogInfo("CDM RemoteAuth SetCDMToken API call is sucess and responsecode is 200OK.");
                         try
                         {
                             response1 = JsonConvert.DeserializeObject<CDMTokenResponsedune>(response.ResponseStringData);
@@ -1611,7 +1611,7 @@ namespace SoldeTra
 
                     if (response.ResponseCode == "200")
                     {
-                        _logger.LogInfo("CDM RemoteAuth SetCDMToken API call is sucess and responsecode is 201 Created.");
+                        _logger.LogInfo("CDM RemoteAuth SetCDMToken API call is sucess and responsecode is 200OK.");
                         try
                         {
                             response1 = JsonConvert.DeserializeObject<CDMTokenResponsedune>(response.ResponseStringData);
@@ -1713,7 +1713,7 @@ namespace SoldeTra
             }
             catch (Exception ex)
             {
-                _logger.LogError($"Exception while calling SetCDMRemoteAuthenticationConfig Api. Message- {ex.Message}");
+                _logger.LogError($"Exception while calling DeleteCDMToken Api. Message- {ex.Message}");
                 return false;
             }
         }
