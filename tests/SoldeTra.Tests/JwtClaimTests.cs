@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using SoldeTra.Printer;
 using Xunit;
 
 namespace SoldeTra.Tests
@@ -14,7 +15,7 @@ namespace SoldeTra.Tests
 
         private static string LeafJwt(DateTimeOffset notAfter)
         {
-            return TestKeys.Jwt(LeafKey, TestKeys.Leaf(LeafKey, Root, notAfter), "the-key");
+            return StandInPrinter.SignedJwt(LeafKey, TestKeys.Leaf(LeafKey, Root, notAfter), "the-key");
         }
 
         private static CryptoGraphicUtils WithRoots(params X509Certificate2[] roots)
@@ -44,7 +45,7 @@ namespace SoldeTra.Tests
             Assert.True(HpDeviceRootCertRegister.Singleton.IsFailedValidateJwt(jwt));
 
             var parts = jwt.Split('.');
-            var changed = parts[0] + "." + TestKeys.Base64Url("{\"public_key\":\"other-key\"}") + "." + parts[2];
+            var changed = parts[0] + "." + StandInPrinter.Base64Url("{\"public_key\":\"other-key\"}") + "." + parts[2];
             crypto = WithRoots(Root);
             Assert.Null(crypto.GetClaimFromJwt(changed, "public_key", true, false));
             Assert.Equal(CryptoStatus.VerificationFailed, crypto.CryptoError);

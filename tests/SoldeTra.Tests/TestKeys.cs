@@ -1,12 +1,11 @@
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
 
 namespace SoldeTra.Tests
 {
     /// <summary>
-    /// Makes the keys, certificates and signed JWTs that the tests hand to the library.
+    /// Makes the keys and certificates that the tests hand to the library.
     /// </summary>
     internal static class TestKeys
     {
@@ -27,24 +26,6 @@ namespace SoldeTra.Tests
         {
             var request = new CertificateRequest("CN=Test Printer", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             return request.Create(root, notAfter.AddYears(-1), notAfter, new byte[] { 1, 2, 3, 4 });
-        }
-
-        public static string Jwt(RSA signingKey, X509Certificate2 cert, string publicKey)
-        {
-            var header = Base64Url($"{{\"alg\":\"RS256\",\"typ\":\"JWT\",\"x5c\":[\"{Convert.ToBase64String(cert.RawData)}\"]}}");
-            var payload = Base64Url($"{{\"public_key\":\"{publicKey}\"}}");
-            var signature = signingKey.SignData(Encoding.UTF8.GetBytes(header + "." + payload), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            return header + "." + payload + "." + Base64Url(signature);
-        }
-
-        public static string Base64Url(string text)
-        {
-            return Base64Url(Encoding.UTF8.GetBytes(text));
-        }
-
-        private static string Base64Url(byte[] data)
-        {
-            return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         }
     }
 }

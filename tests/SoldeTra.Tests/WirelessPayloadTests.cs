@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Security.Cryptography;
+using SoldeTra.Printer;
 using Xunit;
 
 namespace SoldeTra.Tests
@@ -56,7 +57,7 @@ namespace SoldeTra.Tests
         public void SignedJwtPayloadNeedsATrustedCertificateUnlessNotValidated()
         {
             var certKey = RSA.Create(2048);
-            var jwt = TestKeys.Jwt(certKey, TestKeys.Root(certKey), TestKeys.PublicKey(DeviceKey));
+            var jwt = StandInPrinter.SignedJwt(certKey, TestKeys.Root(certKey), TestKeys.PublicKey(DeviceKey));
 
             Assert.Equal("", Utils.PrepareWirelessSettings(jwt, "HomeNet", "s3cret", Guid.NewGuid(), "1234", 120, 120, "en", true));
             var tlvs = Decrypt(Utils.PrepareWirelessSettings(jwt, "HomeNet", "s3cret", Guid.NewGuid(), "1234", 120, 120, "en", false));
