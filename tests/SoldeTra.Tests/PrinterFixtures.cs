@@ -65,4 +65,11 @@ namespace SoldeTra.Tests
         {
         }
     }
+
+    public sealed class UsbPrinter : PrinterFixture
+    {
+        public UsbPrinter() : base("127.0.0.1", false)
+        {
+        }
+    }
 }
