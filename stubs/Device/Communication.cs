@@ -338,7 +338,7 @@ namespace Com.HP.App.Device.Communication
                 }
                 catch (Exception ex) when (ex is HttpRequestException || ex is OperationCanceledException || ex is IOException)
                 {
-                    _logger?.LogError($"{method} {message.RequestUri} failed: {ex.Message}");
+                    _logger.LogError($"{method} {message.RequestUri} failed: {ex.Message}");
                     return new HttpResponse("904");
                 }
             }
