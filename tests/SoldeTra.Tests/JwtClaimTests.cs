@@ -51,6 +51,9 @@ namespace SoldeTra.Tests
             Assert.Equal(CryptoStatus.VerificationFailed, crypto.CryptoError);
             Assert.Equal("other-key", crypto.GetClaimFromJwt(changed, "public_key", false, false));
 
+            Assert.Null(crypto.GetClaimFromJwt(StandInPrinter.Base64Url("{\"alg\":\"RS256\"}") + "." + parts[1] + "." + parts[2], "public_key", true, false));
+            Assert.Equal(CryptoStatus.ValidationFailed, crypto.CryptoError);
+
             Assert.Null(crypto.GetClaimFromJwt("not.a-jwt", "public_key", false, false));
             Assert.Equal(CryptoStatus.VerificationFailed, crypto.CryptoError);
         }
