@@ -24,7 +24,7 @@ namespace SoldeTra.DeviceSearch
         {
             m_logger = logger;
             m_deviceList = deviceList;
-            ServicePointManager.ServerCertificateValidationCallback += AcceptAllCertificatePolicy;
+            ServicePointManager.ServerCertificateValidationCallback += ValidCertificatePolicy;
         }
 
         public IHpCommunicationDevice GetCDMDeviceByProductId(string productId)
@@ -116,9 +116,9 @@ namespace SoldeTra.DeviceSearch
             return retObj;
         }
 
-        private static bool AcceptAllCertificatePolicy(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        private static bool ValidCertificatePolicy(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
-            return true;  // Allow untrusted SSL certificates.
+            return sslPolicyErrors == SslPolicyErrors.None;  // Only certificates that pass the platform's own checks.
         }
 
         private SupportedDeviceList RetrieveDeviceListResource

@@ -1,4 +1,7 @@
 using System;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography;
 using CDMBaseObjects;
 using SoldeTra.DeviceSearch;
 using Xunit;
@@ -27,6 +30,13 @@ namespace SoldeTra.Tests
             Assert.True(device.IsDeviceSupportsCDMInterfaces());
             Assert.True(device.GetCDMResources(ResourceName.SignedPublicKey, -1, null));
             Assert.NotNull(device.AwcSignedPublicKey.signedPublicKey);
+            using (var selfSigned = TestKeys.Root(RSA.Create(2048)))
+            {
+                // The search leaves the process's other TLS connections to their usual checks.
+#pragma warning disable SYSLIB0014
+                Assert.False(ServicePointManager.ServerCertificateValidationCallback(null, selfSigned, null, SslPolicyErrors.RemoteCertificateChainErrors));
+#pragma warning restore SYSLIB0014
+            }
         }
 
         [Fact]
