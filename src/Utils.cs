@@ -29,7 +29,7 @@ namespace SoldeTra
                 return string.Empty;
             }
             var ssidBytes = Encoding.UTF8.GetBytes(ssid);
-            var passwordBytes = Encoding.UTF8.GetBytes(password);
+            var passwordBytes = Encoding.UTF8.GetBytes(password ?? string.Empty);
             byte[] pinBytes = null;
             if (!string.IsNullOrEmpty(pin))
             {
@@ -104,7 +104,7 @@ namespace SoldeTra
                 return string.Empty;
             }
             var ssidBytes = Encoding.UTF8.GetBytes(ssid);
-            var passwordBytes = Encoding.UTF8.GetBytes(password);
+            var passwordBytes = Encoding.UTF8.GetBytes(password ?? string.Empty);
             byte[] pinBytes = null;
             if (!string.IsNullOrEmpty(pin))
             {

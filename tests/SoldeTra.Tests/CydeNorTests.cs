@@ -28,6 +28,8 @@ namespace SoldeTra.Tests
             Assert.False(device.ValidateCertificate(signedPublicKey));
             Assert.True(device.SetCDMWirelessConfiguration(signedPublicKey, "HomeNet", "s3cret", Guid.NewGuid(), Pin, 120, 120, "en"));
             Assert.Contains("\"ssid\":\"HomeNet\"", device.GetCDMData("/cdm/awc/v1/state"));
+            Assert.True(device.SetCDMWirelessConfiguration(signedPublicKey, "OpenNet", null, Guid.NewGuid(), Pin, 120, 120, "en"));
+            Assert.Contains("\"ssid\":\"OpenNet\"", device.GetCDMData("/cdm/awc/v1/state"));
         }
 
         [Fact]

@@ -62,6 +62,8 @@ namespace SoldeTra.Tests
             Assert.Equal("", Utils.PrepareWirelessSettings(jwt, "HomeNet", "s3cret", Guid.NewGuid(), "1234", 120, 120, "en", true));
             var tlvs = Decrypt(Utils.PrepareWirelessSettings(jwt, "HomeNet", "s3cret", Guid.NewGuid(), "1234", 120, 120, "en", false));
             Assert.Equal("HomeNet", tlvs[0].AsUTF8String());
+            tlvs = Decrypt(Utils.PrepareWirelessSettings(jwt, "OpenNet", null, Guid.NewGuid(), "1234", 120, 120, "en", false));
+            Assert.Equal(new byte[] { 0, 2, 3, 4, 5, 6 }, tlvs.Select(tlv => tlv.TlvType));
         }
     }
 }
