@@ -82,13 +82,15 @@ namespace SoldeTra.DeviceSearch
                     {
                         HttpCommunication = communication
                     };
+                    _compositeStream = null; // the device's communication goes on using it
                 }
 
                 return device;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                m_logger.LogError($"Search for a CDM device failed: {ex.Message}");
                 return null; //Has to return a value so that the same criteria is used to filter for proxy scenarios
             }
             finally
