@@ -42,7 +42,7 @@ namespace SoldeTra
                 // This is null when the text does not parse as an RSA public key, and the next
                 // lines then throw a NullReferenceException.
                 var keyParameter = pemReader.ReadObject() as RsaKeyParameters;
-                RSA rsa = RSA.Create();
+                using RSA rsa = RSA.Create();
                 RSAParameters rsaParameters = new RSAParameters
                 {
                     Modulus = keyParameter.Modulus.ToByteArrayUnsigned(),
