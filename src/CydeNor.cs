@@ -950,7 +950,7 @@ namespace SoldeTra
                         _log.Debug("Response code for /cdm/awc/v1/capabilities: " + responseData.ResponseCode);
                         if (responseData == null || responseData.ResponseCode == "904")
                         {
-                            _appInstanceData.IsCommunicationLost = true;
+                            _appInstanceData?.IsCommunicationLost = true;
                             _log.Debug("Get request to /cdm/awc/v1/capabilities is failed. Status code - " + responseData.ResponseCode);
                             _logger.LogInfo("/cdm/awc/v1/capabilities API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
@@ -989,7 +989,7 @@ namespace SoldeTra
                         responseData = HttpGetRequest(request);
                         if (responseData == null || responseData.ResponseCode == "904")
                         {
-                            _appInstanceData.IsCommunicationLost = true;
+                            _appInstanceData?.IsCommunicationLost = true;
                             _log.Debug("Get request to /cdm/awc/v1/signedPublicKey is failed. Status code - " + responseData.ResponseCode);
                             _logger.LogInfo("/cdm/awc/v1/signedPublicKey API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
@@ -1024,7 +1024,7 @@ namespace SoldeTra
                         responseData = HttpGetRequest(request);
                         if (responseData == null || responseData.ResponseCode == "904")
                         {
-                            _appInstanceData.IsCommunicationLost = true;
+                            _appInstanceData?.IsCommunicationLost = true;
                             _log.Debug("Get request to /cdm/awc/v1/printerDiscovery. Status code - " + responseData.ResponseCode);
                             _logger.LogInfo("/cdm/awc/v1/printerDiscovery API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
@@ -1059,7 +1059,7 @@ namespace SoldeTra
                         responseData = HttpGetRequest(request);
                         if (responseData == null || responseData.ResponseCode == "904")
                         {
-                            _appInstanceData.IsCommunicationLost = true;
+                            _appInstanceData?.IsCommunicationLost = true;
                             _log.Debug("Get request to /cdm/awc/v1/state. Status code - " + responseData.ResponseCode);
                             _logger.LogInfo("/cdm/awc/v1/state API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
@@ -1096,7 +1096,7 @@ namespace SoldeTra
                         responseData = HttpGetRequest(request);
                         if (responseData == null || responseData.ResponseCode == "904")
                         {
-                            _appInstanceData.IsCommunicationLost = true;
+                            _appInstanceData?.IsCommunicationLost = true;
                             _log.Debug("Get request to /cdm/remoteAuthentication/v1/capabilities is failed. Status code - " + responseData.ResponseCode);
                             _logger.LogInfo("/cdm/remoteAuthentication/v1/capabilities API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
@@ -1134,7 +1134,7 @@ namespace SoldeTra
                         responseData = HttpGetRequest(request);
                         if (responseData == null || responseData.ResponseCode == "904")
                         {
-                            _appInstanceData.IsCommunicationLost = true;
+                            _appInstanceData?.IsCommunicationLost = true;
                             _log.Debug("Get request to /cdm/remoteAuthentication/v1/config is failed. Status code - " + responseData.ResponseCode);
                             _logger.LogInfo("/cdm/remoteAuthentication/v1/config API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
@@ -1176,7 +1176,7 @@ namespace SoldeTra
                         responseData = HttpGetRequest(request);
                         if (responseData == null || responseData.ResponseCode == "904")
                         {
-                            _appInstanceData.IsCommunicationLost = true;
+                            _appInstanceData?.IsCommunicationLost = true;
                             _log.Debug("Get request to /cdm/remoteAuthentication/v1/pushbuttons is failed. Status code - " + responseData.ResponseCode);
                             _logger.LogInfo("/cdm/remoteAuthentication/v1/pushbuttons API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
@@ -1232,7 +1232,7 @@ namespace SoldeTra
                             if (responseData == null)
                             {
                                 _log.Debug("[GetCDMResources] Response is NULL!! Communication might have lost");
-                                _appInstanceData.IsCommunicationLost = true;
+                                _appInstanceData?.IsCommunicationLost = true;
                                 isValidAPIResponse = false;
                             }
                             else if (responseData.ResponseCode == "200")
@@ -1257,7 +1257,7 @@ namespace SoldeTra
                             else if (responseData.ResponseCode == "904")
                             {
                                 _log.Debug("[GetCDMResources] Communication lost during deviceAdminConfig check");
-                                _appInstanceData.IsCommunicationLost = true;
+                                _appInstanceData?.IsCommunicationLost = true;
                                 isValidAPIResponse = false;
                             }
                             else
