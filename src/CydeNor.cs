@@ -22,7 +22,7 @@ namespace SoldeTra
         private string _devicePassword;
         private string m_deviceUserName;
         private string m_deviceAuthResponseCode;
-        private bool _capabilityRetireved;
+        private bool _capabilityRetrieved;
         private readonly IAppInstanceData _appInstanceData;
         private bool _certificateValidationAttempted;
 
@@ -666,7 +666,7 @@ namespace SoldeTra
         /// <summary>
         /// Default user name used when requesting a token with the device pin
         /// </summary>
-        private string GetDefualtPin()
+        private string GetDefaultUserName()
         {
             return "admin";
         }
@@ -693,7 +693,7 @@ namespace SoldeTra
                 return false;
             }
 
-            _capabilityRetireved = false; //reset
+            _capabilityRetrieved = false; //reset
             if (HttpCommunication is HttpWebCommunication httpWebCommunication)
             {
                 //Try all the addresses till CDM device response is retrieved
@@ -751,7 +751,7 @@ namespace SoldeTra
         /// <returns></returns>
         private bool GetCapabilitiesWithoutRetry()
         {
-            if (!_capabilityRetireved)
+            if (!_capabilityRetrieved)
             {
                 var request = new HttpRequest("/cdm/awc/v1/capabilities", HttpRequest.MethodFilter.GET);
                 request.AddHeader("HOST", "10.0.0.10");
@@ -761,7 +761,7 @@ namespace SoldeTra
                 var response = HttpCommunication.HttpGetRequest(request, UseSecureConnection);
                 if (response.ResponseCode.Equals("200"))
                 {
-                    _capabilityRetireved = true;
+                    _capabilityRetrieved = true;
                 }
                 else
                 {
@@ -770,7 +770,7 @@ namespace SoldeTra
                 }
             }
 
-            return _capabilityRetireved;
+            return _capabilityRetrieved;
         }
 
         /// <summary>
@@ -854,7 +854,7 @@ namespace SoldeTra
 
         public CDMServiceDiscovery IsDeviceSupportsCDMs(string url)
         {
-            CDMServiceDiscovery isSuccess = null;
+            CDMServiceDiscovery serviceDiscovery = null;
             try
             {
                 const int retryCount = 2;
@@ -872,8 +872,8 @@ namespace SoldeTra
                                 StringEscapeHandling = StringEscapeHandling.EscapeNonAscii // this will escape all non-ASCII characters
                             };
 
-                            isSuccess = JsonConvert.DeserializeObject<CDMServiceDiscovery>(response.ResponseStringData, jsonSerializerSettings);
-                            return isSuccess;
+                            serviceDiscovery = JsonConvert.DeserializeObject<CDMServiceDiscovery>(response.ResponseStringData, jsonSerializerSettings);
+                            return serviceDiscovery;
                         }
                         catch (Exception ex)
                         {
@@ -891,7 +891,7 @@ namespace SoldeTra
                 _logger.LogError($"Failed to check iscdmdevice. Exception - {ex.Message}");
             }
 
-            return isSuccess;
+            return serviceDiscovery;
         }
 
         /// <summary>
@@ -1165,13 +1165,13 @@ namespace SoldeTra
 
                     #region RemoteAuthPushbuttonStatus
                     case ResourceName.RemoteAuthPushbuttonStatus:
-                        string pushbuttonSessionId = "/cdm/remoteAuthentication/v1/pushbuttons/" + input;
+                        string pushbuttonStatusUrl = "/cdm/remoteAuthentication/v1/pushbuttons/" + input;
                         if (RemoteCapabilities.oauth2Supported)
                         {
                             string client_id = "YOUR_CDM_CLIENT_ID";
-                            pushbuttonSessionId = pushbuttonSessionId + "?client_id=" + client_id + "&response_type=code";
+                            pushbuttonStatusUrl = pushbuttonStatusUrl + "?client_id=" + client_id + "&response_type=code";
                         }
-                        request = new HttpRequest(pushbuttonSessionId, HttpRequest.MethodFilter.GET);
+                        request = new HttpRequest(pushbuttonStatusUrl, HttpRequest.MethodFilter.GET);
                         request.ConnectionTimeout = timeOut;
                         responseData = HttpGetRequest(request);
                         if (responseData == null || responseData.ResponseCode == "904")
@@ -1538,7 +1538,7 @@ namespace SoldeTra
 
         public CDMTokenResponsedune SetCDMTokensdune(CDMGrantType grantType, string code, int timeOut)
         {
-            CDMTokenResponsedune response1 = null;
+            CDMTokenResponsedune tokenResponse = null;
             try
             {
                 var tokenJsonContent = string.Empty;
@@ -1571,13 +1571,13 @@ namespace SoldeTra
                         _logger.LogInfo("CDM RemoteAuth SetCDMToken API call is sucess and responsecode is 200OK.");
                         try
                         {
-                            response1 = JsonConvert.DeserializeObject<CDMTokenResponsedune>(response.ResponseStringData);
+                            tokenResponse = JsonConvert.DeserializeObject<CDMTokenResponsedune>(response.ResponseStringData);
                         }
                         catch (Exception ex)
                         {
                             _logger.LogError($"Exception - {ex.Message}");
                         }
-                        return response1;
+                        return tokenResponse;
                     }
                     else
                     {
@@ -1590,7 +1590,7 @@ namespace SoldeTra
                     var tokenRequest = new CDMTokenRequestsDunePin
                     {
                         grant_type = grantType.ToString(),
-                        username = GetDefualtPin(),
+                        username = GetDefaultUserName(),
                         password = code,  //Device pin requested
                     };
 
@@ -1614,13 +1614,13 @@ namespace SoldeTra
                         _logger.LogInfo("CDM RemoteAuth SetCDMToken API call is sucess and responsecode is 200OK.");
                         try
                         {
-                            response1 = JsonConvert.DeserializeObject<CDMTokenResponsedune>(response.ResponseStringData);
+                            tokenResponse = JsonConvert.DeserializeObject<CDMTokenResponsedune>(response.ResponseStringData);
                         }
                         catch (Exception ex)
                         {
                             _logger.LogError($"Exception - {ex.Message}");
                         }
-                        return response1;
+                        return tokenResponse;
                     }
                     else
                     {

@@ -131,7 +131,7 @@ namespace SoldeTra
         }
 
         private static List<byte> CreateNetworkConfigData(
-            byte[] ssid, byte[] passphrase, byte[] pin, Guid sessionUuid, int pbTimeout, int configTimeout, byte[] languauge)
+            byte[] ssid, byte[] passphrase, byte[] pin, Guid sessionUuid, int pbTimeout, int configTimeout, byte[] language)
         {
             if (ssid == null || ssid.Length == 0 || ssid.Length > 32){
                 return null;
@@ -174,8 +174,8 @@ namespace SoldeTra
                 });
                 tlvList.Add(tlv5);
             }
-            if (languauge != null && languauge.Length > 0 && languauge.Length == 2) {
-                var tlv6 = TlvHelper.Create(6, languauge);
+            if (language != null && language.Length > 0 && language.Length == 2) {
+                var tlv6 = TlvHelper.Create(6, language);
                 tlvList.Add(tlv6);
             }
             return TlvHelper.Serialize(tlvList);
