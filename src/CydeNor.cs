@@ -818,9 +818,9 @@ namespace SoldeTra
                                 StringEscapeHandling = StringEscapeHandling.EscapeNonAscii // this will escape all non-ASCII characters
                             };
 
-                            CDMServiceDiscovery CDMServiceDiscoveries = JsonConvert.DeserializeObject<CDMServiceDiscovery>(response.ResponseStringData, jsonSerializerSettings);
-                            List<CDMServices> CDMServiceList = CDMServiceDiscoveries.services;
-                            foreach (var item in CDMServiceList)
+                            CDMServiceDiscovery serviceDiscovery = JsonConvert.DeserializeObject<CDMServiceDiscovery>(response.ResponseStringData, jsonSerializerSettings);
+                            List<CDMServices> serviceList = serviceDiscovery.services;
+                            foreach (var item in serviceList)
                             {
                                 if (item.serviceGun.Equals(url))
                                 {
@@ -1168,8 +1168,8 @@ namespace SoldeTra
                         string pushbuttonStatusUrl = "/cdm/remoteAuthentication/v1/pushbuttons/" + input;
                         if (RemoteCapabilities.oauth2Supported)
                         {
-                            string client_id = "YOUR_CDM_CLIENT_ID";
-                            pushbuttonStatusUrl = pushbuttonStatusUrl + "?client_id=" + client_id + "&response_type=code";
+                            string clientId = "YOUR_CDM_CLIENT_ID";
+                            pushbuttonStatusUrl = pushbuttonStatusUrl + "?client_id=" + clientId + "&response_type=code";
                         }
                         request = new HttpRequest(pushbuttonStatusUrl, HttpRequest.MethodFilter.GET);
                         request.ConnectionTimeout = timeOut;
@@ -1301,7 +1301,7 @@ namespace SoldeTra
             {
                 _logger.LogInfo("Calling CDM AWC SetCDMWirelessConfiguration");
                 var configSettingsJsonContent = string.Empty;
-                var wireless_settings = string.Empty;
+                var wirelessSettings = string.Empty;
                 if (_certificateValidationAttempted)
                 {
                     _log.Debug("If certificate validation attempt");
@@ -1313,7 +1313,7 @@ namespace SoldeTra
                     _log.Debug("configTimeOut " + configTimeOut.ToString());
                     _log.Debug("_publicKeyForWirelessPayload" + _publicKeyForWirelessPayload);
                     _log.Debug("language " + language);
-                    wireless_settings = Utils.PrepareWirelessSettings(_publicKeyForWirelessPayload, ssid, password, uuid, pin, pbTimeOut, configTimeOut, language);
+                    wirelessSettings = Utils.PrepareWirelessSettings(_publicKeyForWirelessPayload, ssid, password, uuid, pin, pbTimeOut, configTimeOut, language);
                 }
                 else
                 {
@@ -1328,13 +1328,13 @@ namespace SoldeTra
                     _log.Debug("_publicKeyForWirelessPayload" + _publicKeyForWirelessPayload);
                     _log.Debug("language " + language);
 
-                    wireless_settings = Utils.PrepareWirelessSettings(signedPublicKey, ssid, password, uuid, pin, pbTimeOut, configTimeOut, language, true);
+                    wirelessSettings = Utils.PrepareWirelessSettings(signedPublicKey, ssid, password, uuid, pin, pbTimeOut, configTimeOut, language, true);
                 }
 
                 AwcWirelessConfig = new CDMAWCWirelessConfiguration
                 {
                     version = "1.0.0",
-                    wirelessConfiguration = wireless_settings,
+                    wirelessConfiguration = wirelessSettings,
                 };
                 configSettingsJsonContent = JsonConvert.SerializeObject(AwcWirelessConfig,
                     new JsonSerializerSettings()
@@ -1378,18 +1378,18 @@ namespace SoldeTra
             try
             {
                 _logger.LogInfo("Calling CDM RemoteAuth SetCDMPushButton API call By TimeOUt parameter");
-                var PushButton = new CDMRemoteAuthenticationPushButtonRequestByTimeOut
+                var pushButton = new CDMRemoteAuthenticationPushButtonRequestByTimeOut
                 {
                     version = "1.0.0",
                     pushbuttonTimeout = pushbuttonTimeOut
                 };
-                var PushButtonJsonContent = JsonConvert.SerializeObject(PushButton,
+                var pushButtonJsonContent = JsonConvert.SerializeObject(pushButton,
                     new JsonSerializerSettings()
                     {
                         NullValueHandling = NullValueHandling.Ignore
                     });
-                _logger.LogInfo($"CDM RemoteAuth SetCDMPushButton API call final payload - {PushButtonJsonContent}");
-                var request = new HttpRequest("/cdm/remoteAuthentication/v1/pushbuttons", PushButtonJsonContent, HttpRequest.MethodFilter.POST);
+                _logger.LogInfo($"CDM RemoteAuth SetCDMPushButton API call final payload - {pushButtonJsonContent}");
+                var request = new HttpRequest("/cdm/remoteAuthentication/v1/pushbuttons", pushButtonJsonContent, HttpRequest.MethodFilter.POST);
 
                 //Initially block till you get the response from print device.
                 request.ConnectionTimeout = -1;
@@ -1433,18 +1433,18 @@ namespace SoldeTra
             try
             {
                 _logger.LogInfo("Calling CDM RemoteAuth SetCDMPushButton API call By pushbuttonSessionId parameter");
-                var PushButton = new CDMRemoteAuthenticationPushButtonRequestBySessionId
+                var pushButton = new CDMRemoteAuthenticationPushButtonRequestBySessionId
                 {
                     version = "1.0.0",
                     pushbuttonSessionId = pushbuttonSessionId
                 };
-                var PushButtonJsonContent = JsonConvert.SerializeObject(PushButton,
+                var pushButtonJsonContent = JsonConvert.SerializeObject(pushButton,
                     new JsonSerializerSettings()
                     {
                         NullValueHandling = NullValueHandling.Ignore
                     });
-                _logger.LogInfo($"CDM RemoteAuth SetCDMPushButton API call final payload - {PushButtonJsonContent}");
-                var request = new HttpRequest("/cdm/remoteAuthentication/v1/pushbuttons", PushButtonJsonContent, HttpRequest.MethodFilter.POST);
+                _logger.LogInfo($"CDM RemoteAuth SetCDMPushButton API call final payload - {pushButtonJsonContent}");
+                var request = new HttpRequest("/cdm/remoteAuthentication/v1/pushbuttons", pushButtonJsonContent, HttpRequest.MethodFilter.POST);
 
                 //Initially block till you get the response from print device.
                 request.ConnectionTimeout = -1;

@@ -29,7 +29,7 @@ namespace SoldeTra.DeviceSearch
 
         public IHpCommunicationDevice GetCDMDeviceByProductId(string productId)
         {
-            CompositeStream _compositeStream = null;
+            CompositeStream compositeStream = null;
             try
             {
                 SupportedDeviceList supportedDeviceList = RetrieveDeviceListResource;
@@ -65,11 +65,11 @@ namespace SoldeTra.DeviceSearch
                 }
                 IHpCommunicationDevice device = null;
 
-                HttpProxy _httpProxy = new HttpProxy(m_logger);
-                ICompStreamsInterface _compStreamsInterface = GetCompStreamsInterface();
-                _compositeStream = new CompositeStream(m_logger, _compStreamsInterface);
+                HttpProxy httpProxy = new HttpProxy(m_logger);
+                ICompStreamsInterface compStreamsInterface = GetCompStreamsInterface();
+                compositeStream = new CompositeStream(m_logger, compStreamsInterface);
 
-                IHttpCommunication communication = new HttpCompUSBCommunication(m_logger, _compositeStream, (IHttpProxy)_httpProxy)
+                IHttpCommunication communication = new HttpCompUSBCommunication(m_logger, compositeStream, httpProxy)
                 {
                     ConnectionType = DeviceConnectionType.CDM,
                     ProductId = productId
@@ -82,7 +82,7 @@ namespace SoldeTra.DeviceSearch
                     {
                         HttpCommunication = communication
                     };
-                    _compositeStream = null; // the device's communication goes on using it
+                    compositeStream = null; // the device's communication goes on using it
                 }
 
                 return device;
@@ -95,9 +95,9 @@ namespace SoldeTra.DeviceSearch
             }
             finally
             {
-                if (_compositeStream != null)
+                if (compositeStream != null)
                 {
-                    _compositeStream.Dispose();
+                    compositeStream.Dispose();
                 }
             }
         }
