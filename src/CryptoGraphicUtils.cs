@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using Com.HP.App.HPTools.LogTools;
 using Org.BouncyCastle.Crypto.Encodings;
 using Org.BouncyCastle.Crypto.Engines;
-using DateTime = System.DateTime;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.OpenSsl;
 using System.IO;
@@ -174,8 +173,7 @@ namespace SoldeTra
             string[] jwtParts = token.Split('.');
             string base64Header = jwtParts[0];
             string base64Payload = jwtParts[1];
-            var base64Signature = Base64UrlDecode(jwtParts[2]);
-            var base64SignatureRaw = jwtParts[2];
+            var signature = Base64UrlDecode(jwtParts[2]);
             JObject jwsHeader = JObject.Parse(Encoding.UTF8.GetString(Base64UrlDecode(base64Header)));
             JObject jwsPayload = JObject.Parse(Encoding.UTF8.GetString(Base64UrlDecode(base64Payload)));
 
@@ -200,7 +198,7 @@ namespace SoldeTra
                 signer.Init(false, verifyKey);
                 signer.BlockUpdate(signedBytes, 0, signedBytes.Length);
 
-                if (!signer.VerifySignature(base64Signature))
+                if (!signer.VerifySignature(signature))
                 {
                     return string.Empty;
                 }

@@ -936,7 +936,6 @@ namespace SoldeTra
             _logger.LogInfo("Calling GetCDMResources methods with resourcename - " + resourceName.ToString());
             HttpResponse responseData = new HttpResponse("904");
             HttpRequest request = null;
-            string status = string.Empty;
             bool isValidAPIResponse = false;
             try
             {
@@ -977,8 +976,7 @@ namespace SoldeTra
                             _logger.LogInfo("CDM AWC Capabilities API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
 
-                        status = responseData.ResponseCode;
-                        CdmApiStatus = status;
+                        CdmApiStatus = responseData.ResponseCode;
                         CdmApiResponse = responseData;
                         break;
 
@@ -1012,8 +1010,7 @@ namespace SoldeTra
                             _logger.LogInfo("CDM AWC SignedPublicKey API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
 
-                        status = responseData.ResponseCode;
-                        CdmApiStatus = status;
+                        CdmApiStatus = responseData.ResponseCode;
                         CdmApiResponse = responseData;
                         break;
 
@@ -1048,8 +1045,7 @@ namespace SoldeTra
 
                         }
 
-                        status = responseData.ResponseCode;
-                        CdmApiStatus = status;
+                        CdmApiStatus = responseData.ResponseCode;
                         CdmApiResponse = responseData;
                         break;
 
@@ -1082,8 +1078,7 @@ namespace SoldeTra
                             _logger.LogInfo("CDM AWC State API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
 
-                        status = responseData.ResponseCode;
-                        CdmApiStatus = status;
+                        CdmApiStatus = responseData.ResponseCode;
                         CdmApiResponse = responseData;
                         break;
 
@@ -1121,8 +1116,7 @@ namespace SoldeTra
                             _logger.LogInfo("CDM RemoteAuth Capabilities API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
 
-                        status = responseData.ResponseCode;
-                        CdmApiStatus = status;
+                        CdmApiStatus = responseData.ResponseCode;
                         CdmApiResponse = responseData;
                         break;
                     #endregion
@@ -1157,8 +1151,7 @@ namespace SoldeTra
                             _logger.LogInfo("CDM RemoteAuth Config API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
 
-                        status = responseData.ResponseCode;
-                        CdmApiStatus = status;
+                        CdmApiStatus = responseData.ResponseCode;
                         CdmApiResponse = responseData;
                         break;
                     #endregion
@@ -1209,8 +1202,7 @@ namespace SoldeTra
                             _logger.LogInfo("CDM RemoteAuth Pushbutton API call is failed and response. ResponseCode - " + responseData.ResponseCode);
                         }
 
-                        status = responseData.ResponseCode;
-                        CdmApiStatus = status;
+                        CdmApiStatus = responseData.ResponseCode;
                         CdmApiResponse = responseData;
                         break;
                     #endregion
@@ -1225,8 +1217,7 @@ namespace SoldeTra
                             responseData = HttpGetRequest(request);
 
                             _log.Debug("[GetCDMResources] Response code for GET request to /cdm/security/v1/deviceAdminConfig is - " + responseData.ResponseCode);
-                            status = responseData.ResponseCode;
-                            CdmApiStatus = status;
+                            CdmApiStatus = responseData.ResponseCode;
                             CdmApiResponse = responseData;
 
                             if (responseData == null)
@@ -1277,13 +1268,11 @@ namespace SoldeTra
             }
             catch (HttpCommunicationException hexe)
             {
-                var msg = $"Caught communication exception. Message - {hexe.Message}";
-                _logger.LogError(msg);
+                _logger.LogError($"Caught communication exception. Message - {hexe.Message}");
             }
             catch (Exception ex)
             {
-                var msg = $"Caught exception. Message - {ex.Message}";
-                _logger.LogError(msg);
+                _logger.LogError($"Caught exception. Message - {ex.Message}");
             }
             return isValidAPIResponse;
         }
@@ -1732,7 +1721,6 @@ namespace SoldeTra
                 _certificateValidationAttempted = true;
                 _logger.LogInfo("Calling CDM AWC Validate certificate");
 
-                var configSettingsJsonContent = string.Empty;
                 signedPublicKey = signedPublicKey.Replace(" ", "");
 
                 HpDeviceRootCertRegister.Singleton.ClearCerts();
